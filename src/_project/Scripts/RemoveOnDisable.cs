@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class RemoveOnDisable : MonoBehaviour {
+
+    void OnDisable()
+    {
+        Destroy(gameObject);
+    }
+
+}
