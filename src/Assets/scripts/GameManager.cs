@@ -365,6 +365,7 @@ public class GameManager : MonoBehaviour
         int dropBallTime = UnityEngine.Random.Range(30, 90);
         Invoke("DropBeachBall", dropBallTime);
 
+        firstBootDone = true; PlayerPrefs.SetInt("FirstBootDone", 1);
         gameStarted = true;
          
     }
@@ -846,6 +847,26 @@ public class GameManager : MonoBehaviour
     }
 
     public bool isGameOver() { return gameOver; }
+
+    public void GameOver()
+    {
+        if (gameOver) { return; }
+        gameOver = true;
+        gameOverDone = Time.time + 1f;
+
+        newRecord = myTime > PlayerPrefs.GetFloat("BestTime");
+        if (newRecord) { PlayerPrefs.SetFloat("BestTime", myTime); }
+        if (playerTopDist > PlayerPrefs.GetFloat("BestDist")) { PlayerPrefs.SetFloat("BestDist", playerTopDist); }
+        if (carCrashes > PlayerPrefs.GetInt("BestCrashCount")) { PlayerPrefs.SetInt("BestCrashCount", carCrashes); }
+        if (itemsPickedThisRound > PlayerPrefs.GetInt("BestItemCount")) { PlayerPrefs.SetInt("BestItemCount", itemsPickedThisRound); }
+
+        bustedTime.text = FormattedTime(myTime) + (newRecord ? "\nNEW RECORD" : string.Empty);
+        bustedDist.text = "DIST " + playerTopDist + "\nCARS " + carCrashes + "\nBEST COMBO " + highestCombo + "X";
+
+        GeneralManager.Instance.UpdateCarSpecs(myTime, carCrashes, playerTopDist, itemsPickedThisRound, specialEncounterFound);
+        GeneralManager.Instance.UnlockQuery(myTime, carCrashes, playerTopDist, itemsPickedThisRound, specialEncounterFound);
+        GeneralManager.Instance.Save();
+    }
 
     /* rank fetching */
     private IEnumerator DelayFetchRank()

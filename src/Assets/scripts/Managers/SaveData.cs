@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+[System.Serializable]
+public class SaveData
+{
+    public Dictionary<string, CarData> cars;
+    public int index;
+}
