@@ -55,6 +55,7 @@ namespace UnityEngine
             Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f; Time.frameCount = 0;
             Input.Clear();
             QualitySettings.level = 2;
+            Screen.SetResolution(1920, 1080, true);
             PlayerPrefs.Reload();
         }
 

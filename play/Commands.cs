@@ -1,0 +1,100 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+// The typed commands of the start (tests run the same ones): frames, touch, click, screen, focus.
+public static class Commands
+{
+    static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+    public static string Execute(string line)
+    {
+        string[] w = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0) return Status();
+        string err = null;
+        try
+        {
+            switch (w[0])
+            {
+                case "frames":
+                    Input.SetHeld(w.Skip(2));
+                    Engine.Frames(int.Parse(w[1]));
+                    Input.SetHeld(new string[0]);
+                    break;
+                case "touch":
+                    Input.SetTouches(w.Skip(2).Select(x => float.Parse(x, Inv)));
+                    Engine.Frames(int.Parse(w[1]));
+                    Input.SetTouches(new float[0]);
+                    break;
+                case "click": err = Click(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); break;
+                case "screen": Screen.SetResolution(int.Parse(w[1]), int.Parse(w[2]), true); break;
+                case "focus": Engine.Focus(w[1] == "on"); break;
+                default: err = "error: unknown command '" + w[0] + "' (frames, touch, click, screen, focus)"; break;
+            }
+        }
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+        {
+            err = "error: bad arguments: " + line.Trim();
+        }
+        return err == null ? Status() : err + "\n" + Status();
+    }
+
+    // What a UI button does: call Component.Method(arg) on the live scene object that has the component, then one frame.
+    static string Click(string target, string arg)
+    {
+        int dot = target.LastIndexOf('.');
+        if (dot < 1) return "error: click Component.Method [arg]";
+        string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+        Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
+        if (type == null) return "error: no component type " + typeName;
+        MethodInfo get = typeof(GameObject).GetMethods().First(m => m.Name == "GetComponent" && m.IsGenericMethodDefinition && m.GetParameters().Length == 0).MakeGenericMethod(type);
+        var objs = Engine.SceneObjects.ToList();
+        object comp = objs.Where(g => g.activeInHierarchy).Concat(objs).Select(g => get.Invoke(g, null)).FirstOrDefault(c => c != null && (Component)c);
+        if (comp == null) return "error: no " + typeName + " in the scene";
+        MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            .Where(m => m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1))
+            .FirstOrDefault(m => arg == null || new[] { typeof(int), typeof(float), typeof(string), typeof(bool) }.Contains(m.GetParameters()[0].ParameterType));
+        if (method == null) return "error: no public " + typeName + "." + methodName + (arg == null ? "()" : "(int|float|string|bool)");
+        object[] args = null;
+        if (arg != null)
+        {
+            try { args = new[] { Convert.ChangeType(arg, method.GetParameters()[0].ParameterType, Inv) }; }
+            catch (FormatException) { return "error: '" + arg + "' is not a " + method.GetParameters()[0].ParameterType.Name; }
+        }
+        object result;
+        try { result = method.Invoke(comp, args); }
+        catch (TargetInvocationException e) { Engine.Frame(); return "error: " + target + " threw " + e.InnerException.GetType().Name + ": " + e.InnerException.Message; }
+        Engine.Frame();
+        return method.ReturnType == typeof(void) ? null : "-> " + result;
+    }
+
+    // The status line (scene, game time, player position, cops, selected car), then every Text on screen.
+    public static string Status()
+    {
+        var sb = new StringBuilder();
+        GameManager gm = GameManager.Instance;
+        sb.Append("[" + SceneManager.GetActiveScene().name + "]");
+        if (gm)
+        {
+            Vector3 p = gm.playerPos();
+            sb.Append(string.Format(Inv, " t={0:0.0} player=({1:0.0},{2:0.0},{3:0.0}) cops={4}", gm.getTimeScore(), p.x, p.y, p.z, gm.activeEnemies.Count));
+        }
+        else sb.Append(string.Format(Inv, " t={0:0.0}", Time.timeSinceLevelLoad));
+        if (GeneralManager.Instance && GeneralManager.Instance.cars != null) sb.Append(" car=" + GeneralManager.Instance.getCurrentCarName() + (GeneralManager.Instance.isCurrentUnlocked() ? "" : " (locked)"));
+        foreach (GameObject go in Engine.SceneObjects.Where(g => g.activeInHierarchy))
+        {
+            if (SceneManager.GetActiveScene().name == "selaamo" && go.transform.parent == null && go.GetComponent<Selaamo>() == null)
+                sb.Append(string.Format(Inv, "\nPiece {0} turned {1:0}", go.name, go.transform.eulerAngles.y));
+            Text t = go.GetComponent<Text>();
+            if (t != null && t.enabled && !string.IsNullOrEmpty(t.text))
+                sb.Append("\nText " + go.name + ": " + Regex.Replace(t.text, "</?color[^>]*>", "").Replace("\n", " | "));
+        }
+        return sb.ToString();
+    }
+}
