@@ -74,7 +74,7 @@ public static class Commands
         return method.ReturnType == typeof(void) ? null : "-> " + result;
     }
 
-    // The status line (scene, game time, player position, cops, selected car), then every Text on screen.
+    // The status line (scene, game time, player position, cops, camera size, selected car), then every Text on screen.
     public static string Status()
     {
         var sb = new StringBuilder();
@@ -83,7 +83,7 @@ public static class Commands
         if (gm)
         {
             Vector3 p = gm.playerPos();
-            sb.Append(string.Format(Inv, " t={0:0.0} player=({1:0.0},{2:0.0},{3:0.0}) cops={4}", gm.getTimeScore(), p.x, p.y, p.z, gm.activeEnemies.Count));
+            sb.Append(string.Format(Inv, " t={0:0.0} player=({1:0.0},{2:0.0},{3:0.0}) cops={4} cam={5:0.0}", gm.getTimeScore(), p.x, p.y, p.z, gm.activeEnemies.Count, gm.mainCam.orthographicSize));
         }
         else sb.Append(string.Format(Inv, " t={0:0.0}", Time.timeSinceLevelLoad));
         if (GeneralManager.Instance && GeneralManager.Instance.cars != null) sb.Append(" car=" + GeneralManager.Instance.getCurrentCarName() + (GeneralManager.Instance.isCurrentUnlocked() ? "" : " (locked)"));
