@@ -132,7 +132,7 @@ public static partial class Scenes
             Mesh(rwi.replaceable, "crate");
             rwi.mySFX = crate.AddComponent<AudioSource>();
             rwi.mySFX.playOnAwake = false;
-            var props = new List<GameObject> { crate, Prop_("Cone", p, new Vector3(4, 0, 14 - i * 2), false), Prop_("Cone", p, new Vector3(5, 0, 16 - i * 2), false), Prop_("Barrel", p, new Vector3(-4, 0, 10), true) };
+            var props = new List<GameObject> { crate, RemovableProp("Cone", p, new Vector3(4, 0, 14 - i * 2), false), RemovableProp("Cone", p, new Vector3(5, 0, 16 - i * 2), false), RemovableProp("Barrel", p, new Vector3(-4, 0, 10), true) };
             GameObject puddle = Obj("Puddle", p, new Vector3(0, 0, -20));
             Mesh(puddle, "puddle");
             Grower g = puddle.AddComponent<Grower>();
@@ -162,7 +162,7 @@ public static partial class Scenes
         return p;
     }
 
-    static GameObject Prop_(string name, GameObject parent, Vector3 pos, bool bomb)
+    static GameObject RemovableProp(string name, GameObject parent, Vector3 pos, bool bomb)
     {
         GameObject prop = Obj(name, parent, pos, Prop);
         Mesh(prop, name.ToLowerInvariant());

@@ -37,10 +37,7 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[2];
-        public int positionCount { get => points.Length; set => System.Array.Resize(ref points, value); }
-        // copy on write: Instantiate copies fields shallowly, so a copy must not share the prefab's array
-        public void SetPosition(int index, Vector3 position) { var p = (Vector3[])points.Clone(); p[index] = position; points = p; }
-        public Vector3 GetPosition(int index) => points[index];
+        public void SetPosition(int index, Vector3 position) => points[index] = position;
     }
 
     public class Light : Behaviour
@@ -72,7 +69,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float pitch = 1f, volume = 1f;
-        public bool loop, mute, playOnAwake = true;
+        public bool loop, playOnAwake = true;
         bool playing, paused;
 
         public bool isPlaying => playing && !paused && clip != null;
@@ -106,8 +103,6 @@ namespace UnityEngine
         }
 
         public MainModule main => new MainModule(this);
-        public float duration => mainDuration;
-        public bool loop { get => mainLoop; set => mainLoop = value; }
         public bool playOnAwake { get => mainPlayOnAwake; set => mainPlayOnAwake = value; }
         public bool isPlaying => playing;
 

@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         public Vector3 velocity, angularVelocity;
         public bool isKinematic, useGravity = true;
-        public float mass = 1f, drag, angularDrag = 0.05f;
+        public float mass = 1f, angularDrag = 0.05f;
 
         Vector3 Change(Vector3 f, ForceMode mode)
         {
@@ -90,9 +90,7 @@ namespace UnityEngine
     {
         public Collider collider;
         public Rigidbody rigidbody;
-        public Vector3 relativeVelocity;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-        public Transform transform => gameObject.transform;
     }
 
     public static class Physics
@@ -102,7 +100,6 @@ namespace UnityEngine
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { ignored[layer1, layer2] = ignored[layer2, layer1] = ignore; }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored[layer1, layer2];
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = ~0)
         {
@@ -124,7 +121,6 @@ namespace UnityEngine
             {
                 if (rb.isKinematic) continue;
                 if (rb.useGravity) rb.velocity += gravity * dt;
-                if (rb.drag > 0f) rb.velocity *= Mathf.Clamp01(1f - rb.drag * dt);
                 if (rb.angularDrag > 0f) rb.angularVelocity *= Mathf.Clamp01(1f - rb.angularDrag * dt);
                 Transform t = rb.transform;
                 Vector3 p = t.position + rb.velocity * dt;
@@ -161,9 +157,8 @@ namespace UnityEngine
                 if (a.isTrigger || b.isTrigger) { Tell(a, bodies[i], "OnTriggerEnter", b); Tell(b, bodies[j], "OnTriggerEnter", a); }
                 else
                 {
-                    Vector3 va = bodies[i] != null ? bodies[i].velocity : Vector3.zero, vb = bodies[j] != null ? bodies[j].velocity : Vector3.zero;
-                    Tell(a, bodies[i], "OnCollisionEnter", new Collision { collider = b, rigidbody = bodies[j], relativeVelocity = vb - va });
-                    Tell(b, bodies[j], "OnCollisionEnter", new Collision { collider = a, rigidbody = bodies[i], relativeVelocity = va - vb });
+                    Tell(a, bodies[i], "OnCollisionEnter", new Collision { collider = b, rigidbody = bodies[j] });
+                    Tell(b, bodies[j], "OnCollisionEnter", new Collision { collider = a, rigidbody = bodies[i] });
                 }
             }
         }

@@ -44,8 +44,6 @@ namespace UnityEngine
 
         public Transform parent => par;
         public Transform root { get { Transform t = this; while (t.par != null) t = t.par; return t; } }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
