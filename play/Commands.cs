@@ -12,6 +12,8 @@ using UnityEngine.UI;
 public static class Commands
 {
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+    // Only the components that the game's buttons are on: no start reaches the purchase checks behind GeneralManager or MainosManager.
+    static readonly string[] Clickable = { "GameManager", "RatePanels", "Purchaser", "Selaamo", "CarCtrl" };
 
     public static string Execute(string line)
     {
@@ -51,27 +53,35 @@ public static class Commands
         int dot = target.LastIndexOf('.');
         if (dot < 1) return "error: click Component.Method [arg]";
         string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-        Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null && typeof(Component).IsAssignableFrom(t));
-        if (type == null) return "error: no component type " + typeName;
+        if (!Clickable.Contains(typeName)) return "error: no button reaches " + typeName + " (" + string.Join(", ", Clickable) + ")";
+        Type type = typeof(GameManager).Assembly.GetType(typeName);
         MethodInfo get = typeof(GameObject).GetMethods().First(m => m.Name == "GetComponent" && m.IsGenericMethodDefinition && m.GetParameters().Length == 0).MakeGenericMethod(type);
         var objs = Engine.SceneObjects.ToList();
         object comp = objs.Where(g => g.activeInHierarchy).Concat(objs).Select(g => get.Invoke(g, null)).FirstOrDefault(c => c != null && (Component)c);
         if (comp == null) return "error: no " + typeName + " in the scene";
         MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .Where(m => m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1))
-            .FirstOrDefault(m => arg == null || new[] { typeof(int), typeof(float), typeof(string), typeof(bool) }.Contains(m.GetParameters()[0].ParameterType));
-        if (method == null) return "error: no public " + typeName + "." + methodName + (arg == null ? "()" : "(int|float|string|bool)");
+            .FirstOrDefault(m => arg == null || new[] { typeof(int), typeof(float), typeof(string), typeof(bool), typeof(Vector3) }.Contains(m.GetParameters()[0].ParameterType));
+        if (method == null) return "error: no public " + typeName + "." + methodName + (arg == null ? "()" : "(int|float|string|bool|Vector3)");
         object[] args = null;
         if (arg != null)
         {
-            try { args = new[] { Convert.ChangeType(arg, method.GetParameters()[0].ParameterType, Inv) }; }
-            catch (FormatException) { return "error: '" + arg + "' is not a " + method.GetParameters()[0].ParameterType.Name; }
+            Type p = method.GetParameters()[0].ParameterType;
+            try { args = new[] { p == typeof(Vector3) ? ParseVector3(arg) : Convert.ChangeType(arg, p, Inv) }; }
+            catch (FormatException) { return "error: '" + arg + "' is not a " + p.Name + (p == typeof(Vector3) ? " (x,y,z)" : ""); }
         }
         object result;
         try { result = method.Invoke(comp, args); }
         catch (TargetInvocationException e) { Engine.Frame(); return "error: " + target + " threw " + e.InnerException.GetType().Name + ": " + e.InnerException.Message; }
         Engine.Frame();
         return method.ReturnType == typeof(void) ? null : "-> " + result;
+    }
+
+    static object ParseVector3(string arg)
+    {
+        float[] v = arg.Split(',').Select(x => float.Parse(x, Inv)).ToArray();
+        if (v.Length != 3) throw new FormatException();
+        return new Vector3(v[0], v[1], v[2]);
     }
 
     // The status line (scene, game time, player position, cops, camera size, selected car), then every Text on screen.

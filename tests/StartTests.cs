@@ -101,6 +101,23 @@ public class StartTests : GameTest
         Assert.True(rp.portrait.activeSelf && !rp.landscape.activeSelf);
     }
 
+    // click reaches only what the game's buttons are on, so no start passes a purchase check; a Vector3 is written x,y,z.
+    [Fact]
+    public void ClickReachesOnlyTheButtonsComponentsAndTakesAPosition()
+    {
+        Boot(firstBootDone: true);
+        int unlocked = GeneralManager.Instance.unlockedCount();
+        foreach (string c in new[] { "GeneralManager.UnlockEverything", "GeneralManager.RestoreCarPackOne", "MainosManager.MakePurchase" })
+            Assert.StartsWith("error: no button reaches", Run("click " + c));
+        Assert.Equal(unlocked, GeneralManager.Instance.unlockedCount());
+        Assert.False(MainosManager.Instance.isAlreadyPurchased());
+
+        Assert.StartsWith("error: '0,20' is not a Vector3", Run("click GameManager.MedkitPicked 0,20"));
+        Assert.Contains("ItemNameTitle: HP +1", Run("click GameManager.MedkitPicked 0,0,20"));
+        Assert.Equal(1, PlayerPrefs.GetInt("MedkitsFound"));
+        Assert.Equal(2, GameManager.Instance.getPlayerTransform().GetComponent<MyCollision>().getHealth());
+    }
+
     // what the start's console shows while the commands run
     static string Console(Action a)
     {
