@@ -54,6 +54,7 @@ public static partial class Scenes
         Txt("PrevCar", carsMenu, "<", 60);
         Txt("NextCar", carsMenu, ">", 60);
         Txt("DriveButton", carsMenu, "DRIVE!", 40);
+        Txt("CarSpecs", carsMenu, "", 22).gameObject.AddComponent<CarSpecsText>();
         GameObject carsSmoke = Obj("CarsSmoke", carsMenu, Vector3.zero, Fx);
         ClickSmoke cs = carsSmoke.AddComponent<ClickSmoke>();
         cs.smoke = carsSmoke;

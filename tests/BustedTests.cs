@@ -39,6 +39,8 @@ public class BustedTests : CopTest
         s = Run("frames 1 Submit", "frames 1");
         Assert.Contains("CarsTitle", s);
         Assert.Contains("car=MUSCLE", s);
+        Assert.Contains("CarSpecs: OG |  | GAMES PLAYED: 1 | TIME RECORD: " + MyUtils.floatToTimecodeString(t), Run("click GameManager.BrowseCars -1"));
+        Run("click GameManager.BrowseCars 1");
         s = Run("click GameManager.CarSelectionDone", "click GameManager.BackToTitle", "frames 1");
         Assert.Contains("Text Title: PAKO FOREVER", s);
         Assert.False(GM.isGameStarted());

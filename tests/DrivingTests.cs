@@ -12,12 +12,16 @@ public class DrivingTests : GameTest
     {
         Boot();
         GameManager gm = GameManager.Instance;
-        Assert.Contains("SELECT YOUR CAR", Run("frames 1 Submit"));
-        Assert.Contains("car=MUSCLE (locked)", Run("click GameManager.BrowseCars 1"));
+        string s = Run("frames 1 Submit");
+        Assert.Contains("SELECT YOUR CAR", s);
+        Assert.Contains("Text CarSpecs: OG |  | GAMES PLAYED: 0 | TIME RECORD: 00:00.00", s);
+        s = Run("click GameManager.BrowseCars 1");
+        Assert.Contains("car=MUSCLE (locked)", s);
+        Assert.Contains("Text CarSpecs: MUSCLE |  | LOCKED |  | SURVIVE 20 SECONDS |  | CURRENT STATUS | BEST TIME: 0 SECONDS", s);
         Assert.Equal(12.9f, CM.speed);
         Assert.All(gm.player.GetComponentsInChildren<Renderer>(), r => Assert.Same(gm.naMat, r.sharedMaterial));
 
-        string s = Run("click GameManager.CarSelectionDone");
+        s = Run("click GameManager.CarSelectionDone");
         Assert.Contains("SELECT YOUR CAR", s);
         Assert.False(gm.isGameStarted());
         Assert.Equal("honk", SoundManager.Instance.sfx.clip.name);

@@ -73,5 +73,11 @@ public class ServiceTests : GameTest, IDisposable
         string item = GM.itemPickedName.text;
         Run("frames 1 UseItem");
         Assert.Equal(1, Count("Analytics: ItemActivated {Item=" + item + ", Car=OG}"));
+
+        // game over reports the score and asks for the rank, once
+        GM.player.gameObject.SetActive(false);
+        Run("frames 240"); // the item tutorial's slow motion
+        Assert.Equal(1, Count("ReportScore to YOUR_LEADERBOARD_ID"));
+        Assert.Equal(1, Count("would load the player's rank on YOUR_LEADERBOARD_ID"));
     }
 }

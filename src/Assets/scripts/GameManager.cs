@@ -866,6 +866,9 @@ public class GameManager : MonoBehaviour
         GeneralManager.Instance.UpdateCarSpecs(myTime, carCrashes, playerTopDist, itemsPickedThisRound, specialEncounterFound);
         GeneralManager.Instance.UnlockQuery(myTime, carCrashes, playerTopDist, itemsPickedThisRound, specialEncounterFound);
         GeneralManager.Instance.Save();
+
+        ReportScore("YOUR_LEADERBOARD_ID");
+        StartCoroutine(DelayFetchRank());
     }
 
     /* rank fetching */
