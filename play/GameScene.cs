@@ -249,6 +249,7 @@ public static partial class Scenes
     {
         GameObject sp = Prefab("Spawners");
         StagePooler pooler = sp.AddComponent<StagePooler>();
+        sp.AddComponent<SwatSpawner>();
         pooler.takenGridPoints = new System.Collections.Generic.List<Vector2>();
         pooler.starterPiece = Piece("StarterPiece");
         pooler.starterPiece.GetComponent<StagePopulate>().starterPiece = true;

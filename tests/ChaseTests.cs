@@ -124,4 +124,28 @@ public class ChaseTests : CopTest
         Assert.DoesNotContain("COMBO", trio(new[] { -8.5f, 0f, 8.5f }, 0));
         Assert.DoesNotContain("COMBO", trio(new[] { 18f, 18f, 18f }, 0));
     }
+
+    // SwatSpawner: the eleventh crash since the last wave brings a wave of cops from behind, out of sight; the next needs eleven more
+    [Fact]
+    public void ASwatWaveComesAfterTheEleventhCrashFromBehindAndChases()
+    {
+        Boot(true);
+        Clear();
+        System.Func<GameObject[]> swat = () => Engine.SceneObjects.Where(g => g.activeInHierarchy && g.transform.parent == null && g.GetComponent<CopAI>() != null).ToArray();
+        Transform wall = new GameObject("Wall").AddComponent<BoxCollider>().transform;
+        int crashes = 0;
+        while (crashes < 11)
+        {
+            Assert.Empty(swat());
+            wall.position = P.position + P.right * 30;
+            Cop(wall.position);
+            crashes = int.Parse(System.Text.RegularExpressions.Regex.Match(Run("frames 1"), @"CARS (\d+)").Groups[1].Value);
+        }
+        GameObject[] wave = swat();
+        Assert.Equal(3, wave.Length);
+        Assert.All(wave, c => Assert.True(Vector3.Dot(c.transform.position - P.position, P.forward) < -45, "behind, out of sight"));
+        Run("frames 30");
+        Assert.Equal(3, swat().Length);
+        Assert.All(wave, c => Assert.True(Vector3.Dot(c.GetComponent<Rigidbody>().velocity, (P.position - c.transform.position).normalized) > 15, "chasing"));
+    }
 }
