@@ -19,13 +19,11 @@ public static partial class Scenes
         Follower rig = Obj("CameraRig").AddComponent<Follower>();
         GameObject camGo = Obj("Main Camera", rig.gameObject, new Vector3(0, 60, -30));
         Camera cam = camGo.AddComponent<Camera>();
-        cam.orthographic = true;
         cam.orthographicSize = 22f;
         camGo.AddComponent<SleekRender.SleekRenderPostProcess>();
         SleekUserSettings post = camGo.AddComponent<SleekUserSettings>();
         Shake shake = camGo.AddComponent<Shake>();
         GameObject carsCamera = Obj("CarsCamera", rig.gameObject, new Vector3(0, 10, -12));
-        carsCamera.AddComponent<Camera>();
 
         GameObject lightGo = Obj("Directional Light", null, new Vector3(0, 30, 0));
         Light light = lightGo.AddComponent<Light>();

@@ -56,7 +56,6 @@ public static partial class Scenes
 
         SoundManager sm = Obj("SoundManager").AddComponent<SoundManager>();
         sm.music = Obj("Music", sm.gameObject).AddComponent<AudioSource>();
-        sm.music.loop = true;
         sm.sfx = Obj("Sfx", sm.gameObject).AddComponent<AudioSource>();
         sm.music.playOnAwake = sm.sfx.playOnAwake = false;
         sm.click = new AudioClip("click");

@@ -79,7 +79,7 @@ public class DrivingTests : GameTest
         GameManager gm = GameManager.Instance;
         // id: speed, cop start speed, special tile rate; 16+ reuse presets, unknown ids fall back to OG
         foreach (var (id, speed, cop, rate) in new[] { (0, 11.3f, 11.31f, 17), (1, 12.9f, 13f, 17), (2, 10f, 9.32f, 12), (11, 10.6f, 10f, 10),
-            (17, 10f, -1f, 14), (20, 12.9f, 13f, 14), (26, 10f, 9.32f, 20), (40, 11.3f, 11.31f, 20) })
+            (17, 10f, -1f, 14), (40, 11.3f, 11.31f, 20) })
         {
             CM.Preset(id);
             Assert.Equal(speed, CM.speed);

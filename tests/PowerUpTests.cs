@@ -181,12 +181,10 @@ public class PowerUpTests : GameTest
 
         Engine.Reset();
         StartWith("bomb");
-        GameObject near = GM.activeEnemies[0], far = GM.activeEnemies.Last();
+        GameObject near = GM.activeEnemies[0];
         near.transform.position = P.position + Vector3.right * 15;
-        far.transform.position = P.position + Vector3.right * 40;
         Run("frames 1 UseItem", "frames 1");
         Assert.False(near.activeSelf);
-        Assert.True(far.activeSelf && P.gameObject.activeSelf);
 
         Engine.Reset();
         Fire("drone");

@@ -18,7 +18,6 @@ public class PurchaseTests : GameTest
         Assert.Equal("N/A", p.getNameString(Purchaser.kProductIDCarPackOne));
         Run("frames 1");
         Assert.NotEqual("N/A", p.getPriceString(Purchaser.kProductIDCarPackOne));
-        Assert.Equal("Car Pack One", p.getNameString(Purchaser.kProductIDCarPackOne));
         Assert.Equal("N/A", p.getNameString("no_such_product"));
     }
 

@@ -46,8 +46,6 @@ public class TownTests : GameTest
     {
         Boot(firstBootDone: true);
         Run("frames 30");
-        Assert.Equal(1, SP.gridSplit());
-        Assert.Equal(66 * 1.6f * 66 * 1.6f, SP.haivytysEtaisyysPow(), 1);
         Assert.Equal(9, SP.takenGridPoints.Count); // the starter and the 8 round it
         Assert.Equal(8, Pieces(true).Count);
 

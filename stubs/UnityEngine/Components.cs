@@ -5,16 +5,14 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public int width, height;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Material : Object
     {
         public Texture mainTexture;
-        public Color color = Color.white;
         public Material(string name) { this.name = name; }
-        public Material(Material source) { name = source.name; mainTexture = source.mainTexture; color = source.color; }
+        public Material(Material source) { name = source.name; mainTexture = source.mainTexture; }
     }
 
     public class Renderer : Component
@@ -49,7 +47,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f, fieldOfView = 60f;
-        public bool orthographic;
 
         // World x/z round the camera onto the screen, orthographicSize world units from the centre to the top edge.
         public Vector3 WorldToScreenPoint(Vector3 position)
@@ -69,7 +66,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float pitch = 1f, volume = 1f;
-        public bool loop, playOnAwake = true;
+        public bool playOnAwake = true;
         bool playing, paused;
 
         public bool isPlaying => playing && !paused && clip != null;
@@ -98,7 +95,6 @@ namespace UnityEngine
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
             public float duration { get => ps.mainDuration; set => ps.mainDuration = value; }
             public bool loop { get => ps.mainLoop; set => ps.mainLoop = value; }
-            public bool playOnAwake { get => ps.mainPlayOnAwake; set => ps.mainPlayOnAwake = value; }
             public ParticleSystemStopAction stopAction { get => ps.mainStopAction; set => ps.mainStopAction = value; }
         }
 

@@ -237,8 +237,6 @@ namespace UnityEngine
                 foreach (object x in l) r.Add(Remap(x, map));
                 return r;
             }
-            if (v is IEnumerable && !(v is string) && v.GetType().IsGenericType)
-                try { return Activator.CreateInstance(v.GetType(), v); } catch (MissingMethodException) { }
             return v;
         }
 

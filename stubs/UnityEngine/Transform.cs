@@ -44,7 +44,6 @@ namespace UnityEngine
 
         public Transform parent => par;
         public Transform root { get { Transform t = this; while (t.par != null) t = t.par; return t; } }
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == par) return;
