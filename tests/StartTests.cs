@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -28,6 +29,12 @@ public class StartTests : GameTest
         Assert.DoesNotContain("PLAY", s);
         Assert.Contains("DIST 0", s);
         Assert.Equal(1f, Time.timeScale);
+
+        // the game scene once more while the manager is kept: the second manager removes itself and makes no car
+        GameManager gm = GameManager.Instance;
+        Engine.LoadScene("game");
+        Assert.Same(gm, GameManager.Instance);
+        Assert.DoesNotContain(Engine.SceneObjects, g => g.GetComponent<CarCtrl>() != null);
     }
 
     [Fact]

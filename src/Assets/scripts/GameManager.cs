@@ -132,6 +132,7 @@ public class GameManager : MonoBehaviour
         {
             MyDebug.Log("<color=#ff8800>Removing extra GM</color>");
             Destroy(gameObject);
+            return;
         }
         DontDestroyOnLoad(this.gameObject);
 

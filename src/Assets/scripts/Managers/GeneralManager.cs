@@ -50,6 +50,7 @@ public class GeneralManager : MonoBehaviour
 			//Then destroy this. This enforces our singleton pattern, meaning there can only ever be one instance of a GameManager.
 			Debug.Log ("<color=#ff8800>Removing extra GM</color>");
 			Destroy(gameObject);
+			return;
 		}
 
 		//Sets this to not be destroyed when reloading scene - also sets to dontdestroy all game objects parented to this.
