@@ -40,7 +40,7 @@ public static class Commands
                 default: err = "error: unknown command '" + w[0] + "' (frames, touch, click, screen, focus)"; break;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is OverflowException)
         {
             err = "error: bad arguments: " + line.Trim();
         }
@@ -68,7 +68,7 @@ public static class Commands
         {
             Type p = method.GetParameters()[0].ParameterType;
             try { args = new[] { p == typeof(Vector3) ? ParseVector3(arg) : Convert.ChangeType(arg, p, Inv) }; }
-            catch (FormatException) { return "error: '" + arg + "' is not a " + p.Name + (p == typeof(Vector3) ? " (x,y,z)" : ""); }
+            catch (Exception e) when (e is FormatException || e is OverflowException) { return "error: '" + arg + "' is not a " + p.Name + (p == typeof(Vector3) ? " (x,y,z)" : ""); }
         }
         object result;
         try { result = method.Invoke(comp, args); }

@@ -108,7 +108,7 @@ public class StagePopulate : MonoBehaviour {
             {
                 if (Time.time > waitingEndsAt)
                 {
-                    waitForVisit = false;
+                    visited = true;
                 }
             }
             else

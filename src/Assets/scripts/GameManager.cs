@@ -718,6 +718,7 @@ public class GameManager : MonoBehaviour
     }
 
     private float yVelocity;
+    private float fovVelocity;
 
     void RestartPhase()
     {
@@ -823,7 +824,7 @@ public class GameManager : MonoBehaviour
                 if (!GeneralManager.Instance.RestartInProgress() && awakeDone)
                 {
                     mainCam.orthographicSize = Mathf.SmoothDamp(mainCam.orthographicSize, wantedOrtho, ref yVelocity, smoothTime);
-                    mainCam.fieldOfView = Mathf.SmoothDamp(mainCam.fieldOfView, wantedFov, ref yVelocity, smoothTime);
+                    mainCam.fieldOfView = Mathf.SmoothDamp(mainCam.fieldOfView, wantedFov, ref fovVelocity, smoothTime);
                 }
                 else
                 {
@@ -1364,7 +1365,7 @@ public class GameManager : MonoBehaviour
         if (!gameOver)
         {
             icicleSurvived++;
-            if (icicleSurvived >= 10)
+            if (icicleSurvived == 10)
             {
                 GeneralManager.Instance.Unlock("SNOWCAT");
                 NameTimer("SNOWCAT UNLOCKED", 1.4f);

@@ -36,8 +36,6 @@ public class RemoveAnim : MonoBehaviour {
         if (delayedExplosion)
             setBlinkRate *= 0.6F;
 
-        minLifespan = Time.time + delayUntilActive;
-
         if (!visibleMesh)
             visibleMesh = GetComponent<Renderer>();
 
@@ -53,6 +51,7 @@ public class RemoveAnim : MonoBehaviour {
 
     void OnEnable()
     {
+        minLifespan = Time.time + delayUntilActive;
         detonated = false;
 
         blinkingDisabled = true;

@@ -33,7 +33,7 @@ public class ResolutionPreset : MonoBehaviour {
             else
                 Screen.SetResolution(y, x, true);
 
-            string res = Screen.width + "x" + Screen.height;
+            string res = (w > h) ? x + "x" + y : y + "x" + x;
             PlayerPrefs.SetString("CurrentResolution", res);
         }
 

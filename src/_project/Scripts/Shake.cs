@@ -35,7 +35,7 @@ public class Shake : MonoBehaviour {
 
     public void ShakeMe(int power)
     {
-        amplitude = initAmplitude + (power / 10);
+        amplitude = initAmplitude + (power / 10f);
         if (amplitude > maxAmplitude)
             amplitude = maxAmplitude;
         duration = initDuration;

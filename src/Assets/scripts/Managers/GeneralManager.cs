@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using UnityEngine;
@@ -473,7 +474,7 @@ public class GeneralManager : MonoBehaviour
 			currentVehicleIndex = cars.Count -1;
 		}
 
-        if (!isUnlocked(getCurrentCarName()))
+        if (isUnlocked(getCurrentCarName()))
         {
             Save();
         }
@@ -971,11 +972,18 @@ public class GeneralManager : MonoBehaviour
 			MyDebug.Log("Previously saved file found.");
 			BinaryFormatter bf	= new BinaryFormatter();
 			FileStream		file = File.Open(Application.persistentDataPath + "/carInfo.dat", FileMode.Open);
-			SaveData saveData	= (SaveData) bf.Deserialize(file);
+			SaveData saveData	= null;
+			try { saveData = bf.Deserialize(file) as SaveData; }
+			catch (SerializationException) { }
 			file.Close();
 
-			cars			= saveData.cars;
-			currentVehicleIndex	= saveData.index;
+			if (saveData == null) { LoadFromPrefs(); }
+			else
+			{
+				cars			= saveData.cars;
+				currentVehicleIndex	= saveData.index;
+			}
+			if (cars == null) { CreateCarDataDictionary(); Save(); }
 		}
 		else
 		{
