@@ -110,6 +110,11 @@ public class MenuTests : GameTest
         Assert.Contains("RewardTitle", s);
         Assert.Equal(0f, Time.timeScale);
         Assert.False(PlayerPrefs.HasKey("UseReward"));
+
+        // losing focus there opens no pause menu, whose CONTINUE would start the clock before the game
+        s = Run("focus off", "focus on");
+        Assert.DoesNotContain("PAUSED", s);
+        Assert.Contains("RewardTitle", s);
     }
 
     [Fact]

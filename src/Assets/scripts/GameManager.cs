@@ -1613,7 +1613,7 @@ public class GameManager : MonoBehaviour
 
     public void Pause(bool status)
     {
-        if (mainMenuPhase) { return; }
+        if (mainMenuPhase || !gameStarted) { return; }
         if (paused == status) { return; }
         PauseMenu(status);
         if (SoundManager.Instance != null)
