@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Car menu, driving and the car presets (issue 3).
+// Car menu, driving and the car presets.
 public class DrivingTests : GameTest
 {
     static CarManager CM => CarManager.Instance;

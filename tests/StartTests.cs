@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Start, rate/agreement panels and orientation (issue 3).
+// Start, rate/agreement panels and orientation.
 public class StartTests : GameTest
 {
     [Fact]

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// The endless town, its pooler's rules and the piece browser (issue 3).
+// The endless town, its pooler's rules and the piece browser.
 public class TownTests : GameTest
 {
     static StagePooler SP => StagePooler.current;
